@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// All behaviour comes from Entity.
+/// </summary>
+public class Player : Entity
+{
+}
