@@ -68,13 +68,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool isPlaying { get; private set; }
-
-        public void Play()
-        {
-            isPlaying = true;
-            Debug.Log("Sound: " + (clip ? clip.name : "none"));
-        }
+        public void Play() => Debug.Log("Sound: " + (clip ? clip.name : "none"));
     }
 
     /// <summary>

@@ -60,7 +60,7 @@ namespace UnityEngine
         }
 
         public static void DontDestroyOnLoad(Object o) =>
-            (o as GameObject ?? ((Component)o).gameObject).transform.root.gameObject.kept = true;
+            (o as GameObject ?? ((Component)o).gameObject).kept = true;
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
@@ -204,7 +204,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get => _parent; set => SetParent(value); }
-        internal Transform root => _parent == null ? this : _parent.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);

@@ -7,9 +7,15 @@ namespace UnityEngine.Events
 {
     public class UnityEvent
     {
-        event Action Listeners;
-        public void AddListener(Action call) => Listeners += call;
-        public void Invoke() => Listeners?.Invoke();
+        Action _listeners;
+        public void AddListener(Action call) => _listeners += call;
+
+        /// <summary>A listener whose target object has been destroyed is skipped.</summary>
+        public void Invoke()
+        {
+            foreach (Action call in _listeners?.GetInvocationList() ?? new Delegate[0])
+                if (!(call.Target is Object target) || target) call();
+        }
     }
 }
 
