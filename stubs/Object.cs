@@ -47,11 +47,6 @@ namespace UnityEngine
         {
             if (!o) return;
             o.destroyed = true;
-            if (o is Component c)
-            {
-                c.gameObject.components.Remove(c);
-                return;
-            }
             var g = (GameObject)o;
             foreach (var child in g.transform.children.ToList()) DestroyImmediate(child.gameObject);
             foreach (var component in g.components) component.destroyed = true;
@@ -59,8 +54,7 @@ namespace UnityEngine
             Engine.objects.Remove(g);
         }
 
-        public static void DontDestroyOnLoad(Object o) =>
-            (o as GameObject ?? ((Component)o).gameObject).kept = true;
+        public static void DontDestroyOnLoad(Object o) => ((GameObject)o).kept = true;
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
