@@ -191,9 +191,10 @@ public class Ability : MonoBehaviour
                 if (emptySlot && emptySlot.transform.childCount == 0)
                 {
                     transform.SetParent(emptySlot.transform);
+                    transform.position = emptySlot.transform.position;
                     isInShop = false;
                     GameManager.Instance.isShopping = false;
-                    break;
+                    return;
                 }
             }
         }

@@ -289,19 +289,14 @@ public class GameManager : MonoBehaviour
 
     private void Awake()
     {
-        // A duplicate from a scene reload destroys itself; the first instance survives because of
-        // DontDestroyOnLoad.
+        // After a scene reload the new instance, which holds the new scene's objects, replaces the
+        // one that DontDestroyOnLoad kept.
         if (_instance != null && _instance != this)
         {
-            Destroy(gameObject);
-        }
-        else
-        {
-            _instance = this;
+            Destroy(_instance.gameObject);
         }
 
-        // Called for duplicates too, just before their Destroy takes effect at the end of the
-        // frame.
+        _instance = this;
         DontDestroyOnLoad(gameObject);
     }
 

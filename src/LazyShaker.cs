@@ -60,10 +60,11 @@ public class LazyShaker : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs _baseTransforms, which Start fills, so it only works while playing.
+    /// Needs _baseTransforms, which Start fills, so it does nothing until playing.
     /// </summary>
     void OnDrawGizmosSelected()
     {
+        if (_baseTransforms == null) return;
         Vector3 offsetSize = new Vector3(movementShake.x, movementShake.y, 0);
 
         for (int i = 0; i < transforms.Count; i++)
@@ -106,9 +107,9 @@ public class LazyShaker : MonoBehaviour
             // Each transform samples a different noise region so they don't move in sync.
             float offset = TransformsOffset * i;
 
-            // PerlinNoise returns about 0..1, so the rotation only adds between 0 and
-            // rotationShake degrees, never subtracts.
-            float angle = baseTransform.angle + Mathf.PerlinNoise(((Time.time + 3 + offset) * 2 - 1) * rotationFrequency, 0) * rotationShake;
+            // Remapped to -1..1, so the rotation swings both ways within ±rotationShake around the
+            // start angle.
+            float angle = baseTransform.angle + (Mathf.PerlinNoise((Time.time + 3 + offset) * rotationFrequency, 0) * 2 - 1) * rotationShake;
 
             currentTransform.localRotation = Quaternion.Euler(new Vector3(0,0,angle));
 

@@ -266,7 +266,9 @@ public class GameTests
         Assert.False(player);
         Assert.Empty(AllDice());
         Assert.Equal("HP:20", Text(Object.FindObjectsOfType<Player>().Single(), "HP"));
-        Assert.Contains(Object.FindObjectsOfType<Button>(), b => b.name == "Start Button");
+        Click(-7, -4.2f);
+        Engine.Wait(1.5f);
+        Assert.Equal(("HP:100", 3), (Text(Game.player, "HP"), ShopCards().Length));
     }
 
     [Fact]
@@ -286,6 +288,8 @@ public class GameTests
     {
         var title = Object.FindObjectsOfType<LazyShaker>().Single().transform;
         var shaken = title.localPosition;
+        Object.Instantiate(title.gameObject).SendMessage("OnDrawGizmosSelected");
+        Assert.DoesNotContain("Exception", _log.ToString());
         Assert.Equal(30, Application.targetFrameRate);
         var time = Time.time;
         Engine.Step();
