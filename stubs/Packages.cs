@@ -9,13 +9,7 @@ namespace UnityEngine.Events
     {
         Action _listeners;
         public void AddListener(Action call) => _listeners += call;
-
-        /// <summary>A listener whose target object has been destroyed is skipped.</summary>
-        public void Invoke()
-        {
-            foreach (Action call in _listeners?.GetInvocationList() ?? new Delegate[0])
-                if (!(call.Target is Object target) || target) call();
-        }
+        public void Invoke() => _listeners?.Invoke();
     }
 }
 
