@@ -125,13 +125,13 @@ public class GameManager : MonoBehaviour
         shopMenu.transform.DOMoveY(0, 0.5f).SetEase(Ease.OutQuart);
         // Picks exactly three abilities, so shopSlots must have no more than three entries and
         // startingAbilitiesCommon at least three, or the pick or the loop below throws.
-        var abs = Helper.PickRandomItems(startingAbilitiesCommon, 3);
+        var abilities = Helper.PickRandomItems(startingAbilitiesCommon, 3);
         
         for (int i = 0; i < shopSlots.Length; i++)
         {
-            var ab = Instantiate(abs[i], shopSlots[i].transform);
-            ab.transform.position = shopSlots[i].transform.position;
-            ab.GetComponent<Ability>().isInShop = true;
+            var ability = Instantiate(abilities[i], shopSlots[i].transform);
+            ability.transform.position = shopSlots[i].transform.position;
+            ability.GetComponent<Ability>().isInShop = true;
         }
         // Waits one frame at a time until something else clears isShopping, which is how the shop
         // closes.
@@ -141,13 +141,13 @@ public class GameManager : MonoBehaviour
         }
         shopMenu.transform.DOMoveY(10, 0.5f).SetEase(Ease.OutQuart);
         yield return new WaitForSeconds(.2f);
-        foreach (var VARIABLE in shopSlots)
+        foreach (var shopSlot in shopSlots)
         {
-            if (VARIABLE.transform.childCount > 0)
+            if (shopSlot.transform.childCount > 0)
             {
                 // Only the first child of each slot is removed, so each shop slot is expected to
                 // hold at most one ability.
-                DestroyImmediate(VARIABLE.transform.GetChild(0).gameObject);
+                DestroyImmediate(shopSlot.transform.GetChild(0).gameObject);
             }
         }
         yield return null;
@@ -200,17 +200,17 @@ public class GameManager : MonoBehaviour
             isShopping = true;
             shopMenu.transform.DOMoveY(-0.5f, 0.5f).SetEase(Ease.OutQuart);
             Debug.Log("ShopRoutine:Level" + level);
-            var abs = Helper.PickRandomItems(startingAbilitiesCommon, 3);
+            var abilities = Helper.PickRandomItems(startingAbilitiesCommon, 3);
             if (i == 1)
             {
-                abs = Helper.PickRandomItems(startingAbilitiesRare, 3);
+                abilities = Helper.PickRandomItems(startingAbilitiesRare, 3);
             }
-            // Assumes shopSlots.Length is at most three, the size of abs.
+            // Assumes shopSlots.Length is at most three, the size of abilities.
             for (int j = 0; j < shopSlots.Length; j++)
             {
-                var ab = Instantiate(abs[j], shopSlots[j].transform);
-                ab.transform.position = shopSlots[j].transform.position;
-                ab.GetComponent<Ability>().isInShop = true;
+                var ability = Instantiate(abilities[j], shopSlots[j].transform);
+                ability.transform.position = shopSlots[j].transform.position;
+                ability.GetComponent<Ability>().isInShop = true;
             }
             while (isShopping)
             {
@@ -219,11 +219,11 @@ public class GameManager : MonoBehaviour
             shopMenu.transform.DOMoveY(10, 0.5f).SetEase(Ease.OutQuart);
 
             yield return new WaitForSeconds(.2f);
-            foreach (var VARIABLE in shopSlots)
+            foreach (var shopSlot in shopSlots)
             {
-                if (VARIABLE.transform.childCount > 0)
+                if (shopSlot.transform.childCount > 0)
                 {
-                    DestroyImmediate(VARIABLE.transform.GetChild(0).gameObject);
+                    DestroyImmediate(shopSlot.transform.GetChild(0).gameObject);
                 }
             }
         }
@@ -240,9 +240,9 @@ public class GameManager : MonoBehaviour
 
         
         GameObject[] dices = GameObject.FindGameObjectsWithTag("Dice");
-        foreach (var VARIABLE in dices)
+        foreach (var diceObject in dices)
         {
-            VARIABLE.GetComponent<Dice>().Despawn();
+            diceObject.GetComponent<Dice>().Despawn();
         }
         yield return new WaitForSeconds(1f);
 
@@ -341,19 +341,19 @@ public class GameManager : MonoBehaviour
         }
         // Dice closer than 1 unit push apart, with force falling linearly to zero at 1 unit; e.g.
         // 0.6 apart gives 5 × 0.4 = 2 units per second on each die.
-        Dice[] circles = FindObjectsOfType<Dice>();
-        for (int i = 0; i < circles.Length; i++)
+        Dice[] dices = FindObjectsOfType<Dice>();
+        for (int i = 0; i < dices.Length; i++)
         {
-            for (int j = i + 1; j < circles.Length; j++)
+            for (int j = i + 1; j < dices.Length; j++)
             {
-                Vector3 currentDistance = circles[i].transform.position - circles[j].transform.position;
+                Vector3 currentDistance = dices[i].transform.position - dices[j].transform.position;
                 float currentDistanceMagnitude = currentDistance.magnitude;
                 if (currentDistanceMagnitude < 1)
                 {
                     Vector3 repulsionVector = currentDistance.normalized * 5 * (1 - currentDistanceMagnitude);
                     repulsionVector /= 1;
-                    circles[i].transform.position += repulsionVector * Time.deltaTime;
-                    circles[j].transform.position -= repulsionVector * Time.deltaTime;
+                    dices[i].transform.position += repulsionVector * Time.deltaTime;
+                    dices[j].transform.position -= repulsionVector * Time.deltaTime;
                 }
             }
         }
@@ -379,9 +379,9 @@ public class GameManager : MonoBehaviour
     private void DespawnAllDice()
     {
         GameObject[] dices = GameObject.FindGameObjectsWithTag("Dice");
-        foreach (var VARIABLE in dices)
+        foreach (var diceObject in dices)
         {
-            VARIABLE.GetComponent<Dice>().Despawn();
+            diceObject.GetComponent<Dice>().Despawn();
         }
     }
 
