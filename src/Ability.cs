@@ -133,36 +133,36 @@ public class Ability : MonoBehaviour
         {
             var background = gameObject.transform.Find("Panel Sprite").gameObject.GetComponent<SpriteRenderer>();
 
-            var color = background.color;
-            color.a = 0.5f;
-            background.color = color;
+            var backgroundColor = background.color;
+            backgroundColor.a = 0.5f;
+            background.color = backgroundColor;
 
             var descriptionTextMesh = GetComponentInChildren<TMPro.TextMeshPro>();
-            var color3 = descriptionTextMesh.color;
-            color3.a = 0.5f;
-            descriptionTextMesh.color = color3;
+            var descriptionColor = descriptionTextMesh.color;
+            descriptionColor.a = 0.5f;
+            descriptionTextMesh.color = descriptionColor;
 
-            var color2 = uses.color;
-            color2.a = 0.5f;
-            uses.color = color2;
+            var usesColor = uses.color;
+            usesColor.a = 0.5f;
+            uses.color = usesColor;
         }
 
         if (usesPerTurn > 0)
         {
             var background = gameObject.transform.Find("Panel Sprite").gameObject.GetComponent<SpriteRenderer>();
 
-            var color = background.color;
-            color.a = 1f;
-            background.color = color;
+            var backgroundColor = background.color;
+            backgroundColor.a = 1f;
+            background.color = backgroundColor;
 
             var descriptionTextMesh = GetComponentInChildren<TMPro.TextMeshPro>();
-            var color3 = descriptionTextMesh.color;
-            color3.a = 1f;
-            descriptionTextMesh.color = color3;
+            var descriptionColor = descriptionTextMesh.color;
+            descriptionColor.a = 1f;
+            descriptionTextMesh.color = descriptionColor;
 
-            var color2 = uses.color;
-            color2.a = 1f;
-            uses.color = color2;
+            var usesColor = uses.color;
+            usesColor.a = 1f;
+            uses.color = usesColor;
         }
     }
 
@@ -172,10 +172,10 @@ public class Ability : MonoBehaviour
     private void OnMouseDrag()
     {
         if (isInShop) return;
-        Vector2 mousePosition =
+        Vector2 mouseOffset =
             Camera.main.ScreenToWorldPoint(Input.mousePosition) -
             transform.position;
-        transform.Translate(mousePosition);
+        transform.Translate(mouseOffset);
     }
 
     private void OnMouseUp()

@@ -44,18 +44,18 @@ public class Dice : MonoBehaviour
     void OnMouseDrag()
     {
         GameManager.Instance.heldDiceValue = diceValue;
-        Vector2 mousePosition =
+        Vector2 mouseOffset =
             Camera.main.ScreenToWorldPoint(Input.mousePosition) -
             transform.position;
-        transform.Translate(mousePosition);
+        transform.Translate(mouseOffset);
 
         // Check if dice is overlapping with any ability
-        var dice = GetComponent<Collider2D>();
+        var diceCollider = GetComponent<Collider2D>();
         ContactFilter2D contactFilter = new ContactFilter2D();
         contactFilter.SetLayerMask(LayerMask.GetMask("Ability"));
         contactFilter.useLayerMask = true;
         List<Collider2D> results = new List<Collider2D>();
-        int count = dice.OverlapCollider(contactFilter, results);
+        int count = diceCollider.OverlapCollider(contactFilter, results);
         if (count > 0)
         {
             // Only the first overlapping card is considered.
@@ -74,12 +74,12 @@ public class Dice : MonoBehaviour
     {
         GameManager.Instance.heldDiceValue = 0;
         // Check if dice is overlapping with any ability
-        var dice = GetComponent<Collider2D>();
+        var diceCollider = GetComponent<Collider2D>();
         ContactFilter2D contactFilter = new ContactFilter2D();
         contactFilter.SetLayerMask(LayerMask.GetMask("Ability"));
         contactFilter.useLayerMask = true;
         List<Collider2D> results = new List<Collider2D>();
-        int count = dice.OverlapCollider(contactFilter, results);
+        int count = diceCollider.OverlapCollider(contactFilter, results);
         if (count > 0)
         {
             var ability = results[0].GetComponent<Ability>();
