@@ -80,8 +80,6 @@ public class Ability : MonoBehaviour
         string variableValue = "X";
         string replacementText = Regex.Replace(abilityText, @"\[.*?\]", "[" + variableValue + "]");
         description.text = replacementText;
-        var descriptionText = gameObject.transform.Find("Description").gameObject
-            .GetComponent<TMPro.TextMeshPro>();
         var title = gameObject.transform.Find("Title").gameObject
             .GetComponent<TMPro.TextMeshPro>();
         var uses = gameObject.transform.Find("Uses").gameObject
@@ -220,7 +218,7 @@ public class Ability : MonoBehaviour
                 if (closestSlot.transform.childCount != 0)
                 {
                     Debug.Log("Swap");
-                    closestSlot.transform.GetChild(0).transform.position = transform.parent.transform.position;
+                    closestSlot.transform.GetChild(0).position = transform.parent.position;
                     closestSlot.transform.GetChild(0).SetParent(transform.parent);
                     transform.position = closestSlot.transform.position;
                     transform.parent = closestSlot.transform;

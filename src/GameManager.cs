@@ -315,8 +315,7 @@ public class GameManager : MonoBehaviour
 
     public void SpawnNewDice(int value)
     {
-        GameObject dice;
-        dice = Instantiate(dicePrefab, Vector3.zero, Quaternion.identity);
+        GameObject dice = Instantiate(dicePrefab, Vector3.zero, Quaternion.identity);
         if (dice)
         {
             Dice diceComponent = dice.GetComponent<Dice>();
@@ -351,7 +350,6 @@ public class GameManager : MonoBehaviour
                 if (currentDistanceMagnitude < 1)
                 {
                     Vector3 repulsionVector = currentDistance.normalized * 5 * (1 - currentDistanceMagnitude);
-                    repulsionVector /= 1;
                     dices[i].transform.position += repulsionVector * Time.deltaTime;
                     dices[j].transform.position -= repulsionVector * Time.deltaTime;
                 }
@@ -367,7 +365,7 @@ public class GameManager : MonoBehaviour
             Random.Range(-boxSize.y / 2, boxSize.y / 2)
         );
         // The box is centred on the collider transform, so a collider offset is ignored.
-        return (Vector2)(boxCollider.transform.position + new Vector3(randomPointInBox.x, randomPointInBox.y, 0));
+        return boxCollider.transform.position + new Vector3(randomPointInBox.x, randomPointInBox.y, 0);
     }
 
     public void Defeat()

@@ -43,12 +43,9 @@ public class Parallaxizer : MonoBehaviour
 
         for (int i = 0; i < _spriteRenderers.Length; i++) 
         {
-            var currentRenderer = _spriteRenderers[i];
             // 0 at _minDepth and 1 at _maxDepth; it picks between the near and far scale.
             float depth = Mathf.InverseLerp(_minDepth, _maxDepth, _basePos[i].z);
-            float depthHelped = depth;
-
-            Vector2 scaledOffset = offset * Mathf.Lerp(nearOffsetScale, farOffsetScale, depthHelped);
+            Vector2 scaledOffset = offset * Mathf.Lerp(nearOffsetScale, farOffsetScale, depth);
 
             var newPos = (Vector2)_basePos[i];
             // Multiplied by z again, so sprites at z = 0 never move and the sign of z sets the
